@@ -47,6 +47,7 @@ namespace Example
 		private static void SpawnPlayer()
 		{
 			S8Debug.TraceEnter();
+			S8Debug.LogMethod();
 			S8Debug.TraceExit();
 		}
 	}

@@ -112,17 +112,19 @@ namespace Belsavel.Core
 			helper.LogValue(logMessage, UnityEngine.Debug.Log, args);
 		}
 
+		[Conditional("S8DEBUG")]
 		public static void LogMethod()
 		{
+			LogMethod(null);
 		}
 
 		[Conditional("S8DEBUG")]
 		public static void LogMethod(string rawMessage, params object[] args)
 		{
 			StackTrace stackTrace 	= new StackTrace();
-			// Frame 1 is the method that called LogMethod; its declaring type becomes the feature
-			// name that picks the colour.
-			MethodBase method		= stackTrace.GetFrame(1).GetMethod();
+			// The first frame outside S8Debug is the method that called LogMethod, through either
+			// overload; its declaring type becomes the feature name that picks the colour.
+			MethodBase method		= stackTrace.GetFrames().Select(frame => frame.GetMethod()).First(m => m.DeclaringType != typeof(S8Debug));
 			
 			string outMessage;
 			if (string.IsNullOrEmpty(rawMessage))

@@ -83,6 +83,14 @@ namespace Belsavel.Core.Tests
 		}
 
 		[Fact]
+		public void LogMethodWithoutArgumentsNamesCaller()
+		{
+			S8Debug.LogMethod();
+
+			Assert.Matches("^\\[Log\\] <color=#[0-9A-F]{6}><b>S8DebugTests: </b>called method \"LogMethodWithoutArgumentsNamesCaller\"</color>\n$", _output.ToString());
+		}
+
+		[Fact]
 		public void TraceEnterAndExitLineUpNestedCalls()
 		{
 			Outer();
