@@ -43,11 +43,10 @@ namespace UnityEngine
 	{
 		internal static readonly List<GameObject>	live		= new List<GameObject>();
 		internal readonly List<MonoBehaviour>		components	= new List<MonoBehaviour>();
-		public string								name;
 
+		// Nothing in the stand-in looks an object up by name, so the name is not kept.
 		public GameObject(string name)
 		{
-			this.name = name;
 			live.Add(this);
 		}
 
