@@ -90,9 +90,11 @@ namespace UnityEngine
 
 	public static class Time
 	{
+		private static readonly DateTime	start	= Process.GetCurrentProcess().StartTime;
+
 		public static float realtimeSinceStartup
 		{
-			get { return (float) (DateTime.Now - Process.GetCurrentProcess().StartTime).TotalSeconds; }
+			get { return (float) (DateTime.Now - start).TotalSeconds; }
 		}
 	}
 
