@@ -51,7 +51,8 @@ namespace Belsavel.Core
 						top = (Screen.width - width) / 2,
 						left = (Screen.height - height) / 2;
 
-				GUIStyle textStyle = GUI.skin.textArea;
+				// A copy of the skin's style, so centring it leaves every other text area as it was.
+				GUIStyle textStyle = new GUIStyle(GUI.skin.textArea);
 	            textStyle.alignment = TextAnchor.MiddleCenter;
 
 				Rect textRect = new Rect(top, left, width, height);
@@ -255,9 +256,9 @@ namespace Belsavel.Core
 		
 		private string FormatLogString(string rawMessage, params object[] args)
 		{
-			// With no argument array the message is returned as is, so braces in it are never
-			// parsed as format slots.
-			if (args == null)
+			// With no argument array, or an empty one, the message is returned as is, so braces in
+			// it are never parsed as format slots.
+			if (args == null || args.Length == 0)
 			{
 				return rawMessage;
 			}

@@ -164,11 +164,12 @@ namespace Belsavel.Core.Tests
 		}
 
 		[Fact]
-		public void NullArgumentArrayLeavesBracesUntouched()
+		public void NullOrNoArgumentsLeaveBracesUntouched()
 		{
 			S8Debug.Log("{braces} stay", null);
+			S8Debug.Log("{\"hp\": 3}");
 
-			Assert.Equal("[Log] {braces} stay\n", _output.ToString());
+			Assert.Equal("[Log] {braces} stay\n[Log] {\"hp\": 3}\n", _output.ToString());
 		}
 
 		[Fact]
