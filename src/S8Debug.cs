@@ -48,14 +48,14 @@ namespace Belsavel.Core
 				// by halving the leftover space.
 				float width = Screen.width * kS8AssertDialogWidthPercent * 0.01f,
 						height = Screen.height * kS8AssertDialogHeightPercent * 0.01f,
-						top = (Screen.width - width) / 2,
-						left = (Screen.height - height) / 2;
+						left = (Screen.width - width) / 2,
+						top = (Screen.height - height) / 2;
 
 				// A copy of the skin's style, so centring it leaves every other text area as it was.
 				GUIStyle textStyle = new GUIStyle(GUI.skin.textArea);
 	            textStyle.alignment = TextAnchor.MiddleCenter;
 
-				Rect textRect = new Rect(top, left, width, height);
+				Rect textRect = new Rect(left, top, width, height);
 				GUI.TextArea(textRect, _text, textStyle);
 				
 				Color prevBackgroundColor =  GUI.backgroundColor;
