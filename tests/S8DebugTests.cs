@@ -45,8 +45,6 @@ namespace Belsavel.Core.Tests
 			Application.isPlaying		= true;
 		}
 
-		// Jobs
-
 		[Fact]
 		public void LogLevelsDescribeArguments()
 		{
@@ -147,8 +145,6 @@ namespace Belsavel.Core.Tests
 
 			Assert.Equal("", _output.ToString());
 		}
-
-		// Rules the jobs rest on
 
 		[Fact]
 		public void CycleGuardCoversOneCallOnly()
